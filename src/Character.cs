@@ -6,7 +6,7 @@ using UnityEngine;
 
 class Character
 {
-    private string DB_url = "http://203.0.113.10:5000/user";
+    private string DB_url = System.Environment.GetEnvironmentVariable("DB_URL") ?? "http://203.0.113.10:5000/user";
     private string data;
     private string id;
     public string name;
