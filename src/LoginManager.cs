@@ -62,23 +62,24 @@ public class LoginManager : MonoBehaviour
 
     public void Login(string email, string password)
     {
+        firebaseManager.check_login = 0;
         firebaseManager.auth.SignInWithEmailAndPasswordAsync(email, password).ContinueWith(task =>
         {
             if (task.IsCanceled)
             {
                 Debug.Log("登入失敗！(IsCanceled)");
-                check_login = -1;
+                firebaseManager.check_login = -1;
             }
             else if (task.IsFaulted)
             {
                 Debug.Log("登入失敗！(IsFaulted)");
-                check_login = -1;
+                firebaseManager.check_login = -1;
             }
             else if (task.IsCompleted)
             {
                 Debug.Log("登入成功！");
 
-                check_login = 1;
+                firebaseManager.check_login = 1;
 
             }
 
