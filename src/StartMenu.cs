@@ -134,6 +134,7 @@ public class StartMenu : MonoBehaviour
     private void Show_Tips(string tip_text)
     {
         TextWarn.text = tip_text;
+        TextWarn.color = new Color(TextWarn.color.r, TextWarn.color.g, TextWarn.color.b, 1f);
         StartCoroutine(FadeText(TextWarn, 2, 2));
     }
 
