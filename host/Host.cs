@@ -59,23 +59,24 @@ public static class Host
     {
         var words = line.Split('#')[0].Trim().Split(' ', 3);
         string arg(int i) => words.Length > i ? words[i] : "";
+        float number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
         try
         {
             switch (words[0])
             {
                 case "": return true;
                 case "quit": return false;
-                case "wait": Run(float.Parse(arg(1), CultureInfo.InvariantCulture)); return true;
+                case "wait": Run(number(arg(1))); return true;
                 case "show": Show(); return true;
                 case "click": Click(arg(1), arg(2)); break;
                 case "type": Runtime.Find(arg(1)).GetComponent<InputField>().text = arg(2); break;
                 case "pick": Runtime.Find(arg(1)).GetComponent<Dropdown>().value = int.Parse(arg(2)); break;
                 case "key": Input.KeysDown.Add(Enum.Parse<KeyCode>(arg(1))); break;
-                case "scroll": Input.ScrollWheel = float.Parse(arg(1), CultureInfo.InvariantCulture); break;
+                case "scroll": Input.ScrollWheel = number(arg(1)); break;
                 case "drag":
                     Input.MouseDown = Input.MouseHeld = true;
                     Runtime.Frame();
-                    Input.mousePosition += new Vector3(float.Parse(arg(1)), float.Parse(arg(2)), 0);
+                    Input.mousePosition += new Vector3(number(arg(1)), number(arg(2)), 0);
                     Runtime.Frame();
                     Input.MouseHeld = false;
                     break;
