@@ -28,7 +28,6 @@ namespace Photon.Realtime
     {
         public string NickName { get; set; }
         public int ActorNumber { get; internal set; }
-        public override string ToString() => $"#{ActorNumber} '{NickName}'";
     }
 
     public class RoomInfo
