@@ -22,7 +22,7 @@ public static class Host
     {
         Runtime.AddScene("Start_Menu", BuildStartMenu);
         Runtime.AddScene("Main_Screen", BuildMainScreen);
-        Runtime.AddScene("Friend_Screen", () => Add<PanelManager_MainScn>("panelManager_MainScn"));
+        Runtime.AddScene("Friend_Screen", () => { Add<PanelManager_MainScn>("panelManager_MainScn"); Wire(); });
         Runtime.AddScene("Private_Game_Lobby", BuildRoom);
         Runtime.AddScene("Battle_Screen", BuildBattle);
         PhotonNetwork.Prefabs["Photon_Qin"] = () => Prefab("Photon_Qin", "Player").AddComponent<Player_System>().gameObject;

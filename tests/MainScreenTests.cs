@@ -46,6 +46,8 @@ public class MainScreenTests
         OnMainScreen();
         Do("click Main_Scripts.OnClick_Friend");
         Assert.Equal("Friend_Screen", Scene);
+        Do("wait 1");
+        Assert.DoesNotContain("Exception", Log);
         Do("click PanelManager_MainScn.Load_Main_Screen");
         Assert.Equal("Main_Screen", Scene);
         Do("click Main_Scripts.OnClick_Logout");
