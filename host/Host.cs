@@ -20,11 +20,11 @@ public static class Host
 
     static Host()
     {
-        Runtime.AddScene("Start_Menu", BuildStartMenu);
-        Runtime.AddScene("Main_Screen", BuildMainScreen);
-        Runtime.AddScene("Friend_Screen", () => { Add<PanelManager_MainScn>("panelManager_MainScn"); Wire(); });
-        Runtime.AddScene("Private_Game_Lobby", BuildRoom);
-        Runtime.AddScene("Battle_Screen", BuildBattle);
+        AddScene("Start_Menu", BuildStartMenu);
+        AddScene("Main_Screen", BuildMainScreen);
+        AddScene("Friend_Screen", () => Add<PanelManager_MainScn>("panelManager_MainScn"));
+        AddScene("Private_Game_Lobby", BuildRoom);
+        AddScene("Battle_Screen", BuildBattle);
         PhotonNetwork.Prefabs["Photon_Qin"] = () => Prefab("Photon_Qin", "Player").AddComponent<Player_System>().gameObject;
         PhotonNetwork.Prefabs["PhotonDice"] = () => Prefab("PhotonDice", "Dice").AddComponent<Dice>().gameObject;
     }
@@ -154,6 +154,9 @@ public static class Host
             t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.SetValue(target, value);
     }
 
+    /// <summary>Registers a scene whose objects, once built, get their serialized fields filled by Wire.</summary>
+    static void AddScene(string name, Action build) => Runtime.AddScene(name, () => { build(); Wire(); });
+
     /// <summary>
     /// Fills each serialized field that is still empty, as the scene file would: with the object named after
     /// the field, or its component of the field's type; an array of objects left empty is an empty array.
@@ -192,7 +195,6 @@ public static class Host
         Add<LoginManager>("loginManager");
         Set(Add<PanelManager>("panelManager"), "panelChangeName", chgName);
         Add<StartMenu>("StartMenu");
-        Wire();
     }
 
     static void BuildMainScreen()
@@ -216,7 +218,6 @@ public static class Host
         Add<PhotonSystem>("photonSystem");
         var main = Add<Main_Scripts>("Main_Scripts");
         maxPlayer.onValueChanged = value => main.OnDrop_UpdateMaxPlayer();
-        Wire();
     }
 
     static void BuildRoom()
@@ -227,7 +228,6 @@ public static class Host
         Add<Button>("Button_StartGame");
         Add<PhotonSystem_PrivateGameLobby>("photonSystem");
         Add<PrivateGame_Lobby_Manager>("PrivateGame_Lobby_Manager");
-        Wire();
     }
 
     /// <summary>
@@ -280,7 +280,6 @@ public static class Host
         var camera = Obj("Main Camera", tag: "MainCamera");
         camera.AddComponent<Camera>();
         camera.AddComponent<Camera_Manager>();
-        Wire();
     }
 
     static GameObject Prefab(string name, string tag)
