@@ -37,15 +37,18 @@ public class LoginManager : MonoBehaviour
     public IEnumerator Register(string email, string password)
     {
         Debug.LogFormat("email:{0}", email);
+        bool failed = false;
         firebaseManager.auth.CreateUserWithEmailAndPasswordAsync(email, password).ContinueWith(task =>
         {
             if (task.IsCanceled)
             {
                 Debug.Log("註冊失敗！(IsCanceled)");
+                failed = true;
             }
             else if (task.IsFaulted)
             {
                 Debug.LogFormat("註冊失敗！(信箱已使用)\n{0}", task.Exception.InnerException.Message);
+                failed = true;
             }
             else
             {
@@ -56,7 +59,7 @@ public class LoginManager : MonoBehaviour
 
             }
         });
-        yield return new WaitUntil(() => firebaseManager.user != null);
+        yield return new WaitUntil(() => firebaseManager.user != null || failed);
 
     }
 

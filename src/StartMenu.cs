@@ -50,6 +50,11 @@ public class StartMenu : MonoBehaviour
     {
         
         yield return StartCoroutine((loginManager.Register(Reg_inputEmail.text, Reg_inputPassword.text)));
+        if (firebaseManager.user == null)
+        {
+            firebaseManager.doing_Reg = false;
+            yield break;
+        }
         yield return StartCoroutine(firebaseManager.Register_User(Reg_inputName.text));
         firebaseManager.doing_Reg = false;
         Debug.Log("register ok");

@@ -26,6 +26,9 @@ public class StartMenuTests
         Assert.Null(User);
         Assert.True(Shown("panelReg"));
         Assert.False(Shown("panelMenu"));
+        Do("click PanelManager.Reg_to_Login", $"type Login_inputEmail {email}", "type Login_inputPassword secret1",
+            "click StartMenu.Login", "wait 2");
+        Assert.Equal("小明", Record(User.UserId)["name"]);
     }
 
     [Fact]
