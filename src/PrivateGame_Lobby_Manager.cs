@@ -29,7 +29,7 @@ public class PrivateGame_Lobby_Manager : MonoBehaviour
     public void OnClick_StratGame()
     {
         print("OnClick_StratGame");
-        // Loads the battle scene on this client; other clients follow only through scene sync.
-        SceneManager.LoadScene("Battle_Screen");
+        // Loads the battle scene on this client, and through scene sync on the other clients in the room.
+        PhotonNetwork.LoadLevel("Battle_Screen");
     }
 }

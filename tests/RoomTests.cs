@@ -45,8 +45,9 @@ public class RoomTests
     [Fact]
     public void StartGame_AsMaster_LoadsTheBattle()
     {
-        InRoom("go");
+        InRoom("go", "Bob");
         Do("click PrivateGame_Lobby_Manager.OnClick_StratGame");
         Assert.Equal("Battle_Screen", Scene);
+        Assert.Contains("Photon: Bob loads scene 'Battle_Screen'", Log);
     }
 }

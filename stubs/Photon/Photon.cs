@@ -1,6 +1,6 @@
 // Stand-in for Photon PUN 2 (Photon.Pun, Photon.Realtime, ExitGames.Client.Photon) and its cloud server: an
-// in-process server with rooms, the local client and other clients that the host and tests drive. Callbacks
-// reach every active, enabled MonoBehaviourPunCallbacks in order, each 0.1 s of game time after the last.
+// in-process server with rooms and scene sync, the local client and other clients that the host and tests drive.
+// Callbacks reach every active, enabled MonoBehaviourPunCallbacks in order, each 0.1 s of game time after the last.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -274,5 +274,16 @@ namespace Photon.Pun
         }
 
         public static void Destroy(GameObject targetGo) => Object.Destroy(targetGo);
+
+        /// <summary>Loads the scene here; with AutomaticallySyncScene the master's load reaches the others in the room.</summary>
+        public static void LoadLevel(string levelName)
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
+            var room = CurrentRoom;
+            if (AutomaticallySyncScene && IsMasterClient) Send(() =>
+            {
+                foreach (var c in others.Values.Where(c => c.room == room)) Debug.Log($"Photon: {c.player.NickName} loads scene '{levelName}'");
+            });
+        }
     }
 }
