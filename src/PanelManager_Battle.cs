@@ -19,6 +19,8 @@ public class PanelManager_Battle : MonoBehaviour
     GameObject[] PanerlArray;
     
     bool[] LastPanelState;
+    // Shown by Open_Panel and kept out of the snapshot, so Close_and_Return_Panel hides it again.
+    GameObject OpenedPanel;
 
     Color OnTurnColor;
     Color NormalColor;
@@ -91,6 +93,7 @@ public class PanelManager_Battle : MonoBehaviour
     public void Open_Panel(GameObject panel)
     {
         // Snapshot before showing the panel, so Close_and_Return_Panel can undo it.
+        OpenedPanel = panel;
         Remenber_Panel_State();
         panel.SetActive(true);
     }
@@ -109,7 +112,7 @@ public class PanelManager_Battle : MonoBehaviour
     {
         for (int i = 0; i < PanerlArray.Length; i++)
         {
-            if(PanerlArray[i]!=null)
+            if(PanerlArray[i]!=null && PanerlArray[i]!=OpenedPanel)
             if (PanerlArray[i].activeSelf != LastPanelState[i])
             {
                 return true;
@@ -124,7 +127,7 @@ public class PanelManager_Battle : MonoBehaviour
         LastPanelState = new bool[PanerlArray.Length];
         for (int i=0;i<PanerlArray.Length;i++)
         {
-            LastPanelState[i] = PanerlArray[i].activeSelf; 
+            LastPanelState[i] = PanerlArray[i].activeSelf && PanerlArray[i] != OpenedPanel; 
         }
     }
 

@@ -15,6 +15,8 @@ public class PanelManager_MainScn : MonoBehaviour
     private int SCENE_Battle = 4;
     private GameObject[] PanerlArray;
     private bool[] LastPanelState;
+    // Shown by Open_Panel and kept out of the snapshot, so Close_and_Return_Panel hides it again.
+    private GameObject OpenedPanel;
       
 
     // Start is called before the first frame update
@@ -56,6 +58,7 @@ public class PanelManager_MainScn : MonoBehaviour
 
     public void Open_Panel(GameObject panel)
     {
+        OpenedPanel = panel;
         Remenber_Panel_State();
         panel.SetActive(true);
         
@@ -79,7 +82,7 @@ public class PanelManager_MainScn : MonoBehaviour
     {
         for (int i = 0; i < PanerlArray.Length; i++)
         {
-            if (PanerlArray[i] != null)
+            if (PanerlArray[i] != null && PanerlArray[i] != OpenedPanel)
             {
                 if (PanerlArray[i].activeSelf != LastPanelState[i])
                 {                   
@@ -96,7 +99,7 @@ public class PanelManager_MainScn : MonoBehaviour
 
         for (int i = 0; i < PanerlArray.Length; i++)
         {
-            LastPanelState[i] = PanerlArray[i].activeSelf;
+            LastPanelState[i] = PanerlArray[i].activeSelf && PanerlArray[i] != OpenedPanel;
         }
     }
     private void Return_Panel_Previous_State()

@@ -106,11 +106,15 @@ static class Play
         Until(() => Log.Contains("Button_Available"));
     }
 
-    /// <summary>Open_Panel shows the panel, Close_Panel hides it, Close_and_Return_Panel keeps the last state seen.</summary>
+    /// <summary>Open_Panel shows the panel, Close_Panel hides it, Close_and_Return_Panel puts back the state before it.</summary>
     public static void PanelsOpenCloseAndReturn(string manager, string panel, string other)
     {
         Do($"click {manager}.Open_Panel {panel}");
         Assert.True(Shown(panel));
+        Do($"click {manager}.Close_and_Return_Panel");
+        Assert.False(Shown(panel));
+        Assert.True(Shown(other));
+        Do($"click {manager}.Open_Panel {panel}");
         Do($"click {manager}.Close_Panel {panel}");
         Assert.False(Shown(panel));
         Do($"click {manager}.Close_and_Return_Panel");
