@@ -55,6 +55,14 @@ public class Main_Scripts : MonoBehaviour
         }
 
     }
+
+    private void OnDestroy()
+    {
+        if (firebaseManager != null && firebaseManager.auth != null)
+        {
+            firebaseManager.auth.StateChanged -= AuthStasteChanged;
+        }
+    }
     #endregion
     #region OnClick Function
     /// <summary>
@@ -176,6 +184,7 @@ public class Main_Scripts : MonoBehaviour
         if (firebaseManager.user == null)
         {
             panelManager_MainScn.Return_Login();
+            yield break;
         }
         else
         {

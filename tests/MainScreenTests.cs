@@ -53,6 +53,9 @@ public class MainScreenTests
         Do("click Main_Scripts.OnClick_Logout");
         Assert.Null(User);
         Assert.Equal("Start_Menu", Scene);
+        Do("click PanelManager.Login_to_Reg", "type Reg_inputEmail next@example.com", "type Reg_inputPassword secret1",
+            "type Reg_inputName 小華", "click StartMenu.Register", "wait 1");
+        Assert.DoesNotContain("\nuser = ", Log);
     }
 
     [Fact]
