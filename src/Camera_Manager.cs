@@ -43,6 +43,8 @@ public class Camera_Manager : MonoBehaviour
             // Return_Player_View only moves the camera when FreeView is false, and FreeView is
             // still false here, so the camera snaps to the player at once.
             Return_Player_View();
+            // The wait still sets the view limits from the board and binds the player again.
+            StartCoroutine(WaitPlayerGen_And_Init());
         }
         else
         {

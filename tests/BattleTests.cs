@@ -88,6 +88,12 @@ public class BattleTests
         Assert.Equal(20, camera.fieldOfView);
         Do("scroll -10");
         Assert.Equal(60, camera.fieldOfView);
+        // A camera that starts once the piece is there follows it too, within the board's bounds.
+        UnityEngine.Object.Destroy(camera.GetComponent<Camera_Manager>());
+        Do("wait 0.1");
+        camera.gameObject.AddComponent<Camera_Manager>();
+        Do("wait 1");
+        At(Piece.position + new Vector3(-13, 35, -30), camera.transform);
     }
 
     [Fact]
