@@ -35,7 +35,7 @@ public class PhotonSystem_Battle : MonoBehaviourPunCallbacks
 
     private void Awake()
     {
-        // One instance survives scene loads; a second copy is destroyed.
+        // One instance survives scene loads until the room is left; a second copy is destroyed.
         if (Instance == null)
         {
             Instance = this;
@@ -49,6 +49,9 @@ public class PhotonSystem_Battle : MonoBehaviourPunCallbacks
     // Start is called before the first frame update
     void Start()
     {
+        // A new game starts at the first player's turn, with the local index not yet known.
+        currentPlayerIndex = 0;
+        SelfPlayerIndex = -1;
 
         Button_Enable = new Color(255, 255, 255, 50);
         Button_Available =  new Color(255, 255, 255, 255);
@@ -175,14 +178,17 @@ public class PhotonSystem_Battle : MonoBehaviourPunCallbacks
 
     public override void OnLeftRoom()
     {
+        // The game is over for this client, so a later battle gets a new instance that runs Start again.
+        Destroy(gameObject);
         SceneManager.LoadScene("Main_Screen");
     }
 
     public override void OnRoomPropertiesUpdate(ExitGames.Client.Photon.Hashtable propertiesThatChanged)
     {
        
-        // Only a change to true triggers leaving; the false written on entry is ignored.
-        if (propertiesThatChanged.ContainsKey("ForceClose") && (bool)propertiesThatChanged["ForceClose"])
+        // Only a change to true triggers leaving; the false written on entry is ignored, and so is the
+        // close of a client whose piece is already gone, as it has exited already.
+        if (propertiesThatChanged.ContainsKey("ForceClose") && (bool)propertiesThatChanged["ForceClose"] && Player_Obj != null)
         {
             print("exit");
             ExitRoom();

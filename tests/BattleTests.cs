@@ -99,14 +99,22 @@ public class BattleTests
     [Fact]
     public void EndGame_AsMaster_DestroysPieceAndDieAndGoesBackToTheMainScreen()
     {
-        InBattle();
+        InBattle("Bob");
+        Do("remote Bob rpc SyncTurn 1", "remote Bob leave");
         GameObject piece = Piece.gameObject, dice = Dice.Instance.gameObject;
         Do("click MapObject_Manager.OnClick_EndGame");
         Until(() => Scene == "Main_Screen");
-        Assert.Contains("exit", Log);
+        Assert.DoesNotContain("exit", Log);
         Assert.False(piece);
         Assert.False(dice);
         Assert.Null(PhotonNetwork.CurrentRoom);
+        int seen = Log.Length;
+        Do("type InputRoomID again", "click Main_Scripts.OnClick_JoinOrCreateRoom");
+        Until(() => Scene == "Private_Game_Lobby");
+        Do("click PrivateGame_Lobby_Manager.OnClick_StratGame");
+        Until(() => Log.Substring(seen).Contains("Button_Available"));
+        Assert.Equal(Floor.Start_Floor.position, Piece.position);
+        Assert.True(DiceButton.enabled);
     }
 
     [Fact]
@@ -115,6 +123,7 @@ public class BattleTests
         InBattle("Bob");
         Do("remote Bob set ForceClose true");
         Until(() => Scene == "Main_Screen");
+        Assert.Contains("exit", Log);
         Assert.Null(PhotonNetwork.CurrentRoom);
     }
 
