@@ -69,6 +69,10 @@ public class FirebaseManager : MonoBehaviour
                 }
                 
             }
+            else
+            {
+                Player = null;
+            }
             
             
         }

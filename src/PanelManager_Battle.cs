@@ -29,8 +29,8 @@ public class PanelManager_Battle : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        OnTurnColor = new Color(250, 224, 0,255);
-        NormalColor = new Color(255, 255, 255,100);
+        OnTurnColor = new Color32(250, 224, 0,255);
+        NormalColor = new Color32(255, 255, 255,100);
         // Built before Panel_init so the snapshot it takes covers both groups.
         PanerlArray = new GameObject[init_start.Length + init_close.Length];
         for(int i=0;i<init_start.Length;i++)

@@ -53,8 +53,8 @@ public class PhotonSystem_Battle : MonoBehaviourPunCallbacks
         currentPlayerIndex = 0;
         SelfPlayerIndex = -1;
 
-        Button_Enable = new Color(255, 255, 255, 50);
-        Button_Available =  new Color(255, 255, 255, 255);
+        Button_Enable = new Color32(255, 255, 255, 50);
+        Button_Available =  new Color32(255, 255, 255, 255);
 
         roomProps = new ExitGames.Client.Photon.Hashtable();
         // Each client writes false on entry, which also clears a true left over in the room
@@ -132,10 +132,10 @@ public class PhotonSystem_Battle : MonoBehaviourPunCallbacks
             Physics.IgnoreCollision(Player_Obj.GetComponent<BoxCollider>(), Enemy_BoxCollider, true);
         }
         // Turn order is the order of PhotonNetwork.PlayerList; the local index is the position
-        // whose nickname matches, so identical nicknames give the later position.
+        // of the local player's actor number, so players with the same nickname still differ.
         foreach (Photon.Realtime.Player player in PhotonNetwork.PlayerList)
         {
-            if(player.NickName == PhotonNetwork.LocalPlayer.NickName)
+            if(player.ActorNumber == PhotonNetwork.LocalPlayer.ActorNumber)
             {
                 print($"player:{player.NickName}\tindex:{players.Count}");
                 SelfPlayerIndex = players.Count;

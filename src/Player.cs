@@ -77,7 +77,7 @@ public class Game_Player
 
     public void OnCollisionEnter(Collision collision)
     {//物體碰撞偵測
-        if (collision.gameObject.tag == "player")
+        if (collision.gameObject.tag == "Player")
         {
             Debug.Log("Collision Player");
         }

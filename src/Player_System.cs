@@ -36,7 +36,7 @@ public class Player_System : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Game_Player.isMoving && timer - Time.deltaTime > 10)
+        if (Game_Player.isMoving && Time.time - timer > 10)
         {
             Game_Player.isMoving = false;
             print("error");
@@ -97,7 +97,7 @@ public class Player_System : MonoBehaviour
         // One tile per loop pass, with a one second pause after each.
         for (int i = 0; i < _count; i++)
         {
-            timer = Time.deltaTime;
+            timer = Time.time;
             Game_Player.isMoving = true;
             
             Floor _standfloor = player.Get_StandFloor();

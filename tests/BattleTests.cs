@@ -63,11 +63,11 @@ public class BattleTests
         Assert.Equal("玩家2：Bob", Text("Player_Text_2"));
         Do("click MapObject_Manager.ThrowDice");
         Until(() => !DiceButton.enabled);
-        Assert.Equal(50, Find("Dice_Btn").GetComponent<Image>().color.a);
+        Assert.Equal(50 / 255f, Find("Dice_Btn").GetComponent<Image>().color.a);
         Assert.Equal(1, PhotonSystem_Battle.currentPlayerIndex);
         Do("remote Bob rpc SyncTurn 0");
         Assert.True(DiceButton.enabled);
-        Assert.Equal(255, Find("Dice_Btn").GetComponent<Image>().color.a);
+        Assert.Equal(1, Find("Dice_Btn").GetComponent<Image>().color.a);
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Unity's plain data types and small services (Vector2/3, Quaternion, Color, Mathf, Random,
+// Stand-in for Unity's plain data types and small services (Vector2/3, Quaternion, Color, Color32, Mathf, Random,
 // Input, Camera, Canvas, MeshRenderer, Material, Font, Resources, Texture2D, ScriptableObject,
 // SerializeField, JsonUtility): only the members that the game scripts and the host use.
 using System;
@@ -51,6 +51,13 @@ namespace UnityEngine
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:0.###}, {1:0.###}, {2:0.###}, {3:0.###})", r, g, b, a);
+    }
+
+    public struct Color32
+    {
+        public byte r, g, b, a;
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     }
 
     public static class Mathf
