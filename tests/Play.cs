@@ -33,8 +33,6 @@ static class Play
     /// <summary>A new game on scene 0, with the game's statics as a new start has them.</summary>
     public static void Begin()
     {
-        PhotonSystem_Battle.currentPlayerIndex = 0;
-        PhotonSystem_Battle.SelfPlayerIndex = -1;
         Game_Player.isMoving = false;
         Host.Start();
         log.GetStringBuilder().Clear();
