@@ -272,7 +272,7 @@ public class MapObject_Manager : MonoBehaviourPunCallbacks
         gen_PlayerInfo_Panel();
     }
 
-    public override void OnPlayerLeftRoom(Photon.Realtime.Player newPlayer)
+    public override void OnPlayerLeftRoom(Photon.Realtime.Player otherPlayer)
     {
         gen_PlayerInfo_Panel(reset:true);
     }

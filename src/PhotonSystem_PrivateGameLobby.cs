@@ -81,11 +81,11 @@ public class PhotonSystem_PrivateGameLobby : MonoBehaviourPunCallbacks
     /// <summary>
     /// The text is appended, so the chat keeps every join and leave message.
     /// </summary>
-    public override void OnPlayerLeftRoom(Photon.Realtime.Player newPlayer)
+    public override void OnPlayerLeftRoom(Photon.Realtime.Player otherPlayer)
     {
         print("OnPlayerLeftRoom");
         StringBuilder Chat_DATA = new StringBuilder();
-        Chat_DATA.AppendLine(newPlayer.NickName + " 已離開房間");
+        Chat_DATA.AppendLine(otherPlayer.NickName + " 已離開房間");
         RoomChat.text += Chat_DATA.ToString();
         UpdateRoom();
     }
